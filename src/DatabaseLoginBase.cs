@@ -148,9 +148,8 @@ namespace Security.Configuration
                 throw new InvalidOperationException(String.Format("Specified Server Role name does not exist: '{0}'.", serverRoleName));
             }
 
-            // Added by the plain Name; a Windows login registered under its machine-qualified name
-            // differs from this value.
-            Server.Roles[serverRoleName].AddMember(Name);
+            // Added by the full login name, such as a machine-qualified Windows name.
+            Server.Roles[serverRoleName].AddMember(FullyQualifiedName);
         }
     }
 }

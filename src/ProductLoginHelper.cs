@@ -54,32 +54,26 @@ namespace Security.Configuration
         {
             try
             {
-                CreateProductLoginWithServerRoles(connectionString, name, phrase, databaseAuthenticationType, databases, roles, null);
+                return CreateProductLoginWithServerRoles(connectionString, name, phrase, databaseAuthenticationType, databases, roles, null);
             }
             catch (System.DirectoryServices.AccountManagement.PasswordException ex)
             {
                 Installer.InstallerUtil.GlobalLog.Log(Installer.InstallerUtil.GlobalLog.LogLevel.Error, string.Format("Exception in CreateProductLogin: \r\n{0}", ex));
                 return false;
             }
-
-            return true;
         }
 
         public bool CreateUpdateProductLogin(string connectionString, string name, string phrase, string databaseAuthenticationType, string databases, string roles)
         {
             try
             {
-                // The inner call's false result is not propagated; this returns true unless a
-                // password exception escapes.
-                CreateUpdateProductLoginWithServerRoles(connectionString, name, phrase, databaseAuthenticationType, databases, roles, null);
+                return CreateUpdateProductLoginWithServerRoles(connectionString, name, phrase, databaseAuthenticationType, databases, roles, null);
             }
             catch (System.DirectoryServices.AccountManagement.PasswordException ex)
             {
                 Installer.InstallerUtil.GlobalLog.Log(Installer.InstallerUtil.GlobalLog.LogLevel.Error, string.Format("Exception in CreateUpdateProductLogin: \r\n{0}", ex));
                 return false;
             }
-
-            return true;
         }
 
         /// <summary>
@@ -133,9 +127,8 @@ namespace Security.Configuration
 
         private static RoleMembership[] CreateServerRoleMemberships(string severRolesText)
         {
-            // Entries are not trimmed, so "sysadmin, dbcreator" yields " dbcreator" with a leading
-            // space.
-            string[] serverRoles = string.IsNullOrEmpty(severRolesText) ? new string[] { } : severRolesText.Split(DELIMITER);
+            // Entries are trimmed, so "sysadmin, dbcreator" yields "dbcreator".
+            string[] serverRoles = string.IsNullOrEmpty(severRolesText) ? new string[] { } : severRolesText.Split(DELIMITER).Select(entry => entry.Trim()).ToArray();
 
             // A null database name marks a membership as server-level.
             return serverRoles.Select(
@@ -151,10 +144,10 @@ namespace Security.Configuration
                 throw new ArgumentNullException("databasesText");
             }
 
-            string[] databases = databasesText.Split(DELIMITER);
+            string[] databases = databasesText.Split(DELIMITER).Select(entry => entry.Trim()).ToArray();
             // Without roles, one null role per database is produced; role application later
             // rejects a null role name.
-            string[] roles = string.IsNullOrEmpty(rolesText) ? new string[databases.Length] : rolesText.Split(DELIMITER);
+            string[] roles = string.IsNullOrEmpty(rolesText) ? new string[databases.Length] : rolesText.Split(DELIMITER).Select(entry => entry.Trim()).ToArray();
 
             // Every role is applied to every database: "db1,db2" with "r1,r2" gives four
             // memberships.

@@ -62,7 +62,7 @@ namespace Security.Configuration.Tests
         {
             var connectionString = NewServer("sql-job", "Sales", "Reports");
 
-            Assert.True(_helper.CreateProductLoginWithServerRoles(connectionString, "app", PASSWORD, "sql", "Sales,Reports", "db_datareader,db_datawriter", "dbcreator,bulkadmin"));
+            Assert.True(_helper.CreateProductLoginWithServerRoles(connectionString, "app", PASSWORD, "sql", "Sales, Reports", "db_datareader, db_datawriter", "dbcreator, bulkadmin"));
 
             var server = ServerOf(connectionString);
             Assert.Equal(LoginType.SqlLogin, server.Logins["app"].LoginType);
@@ -111,6 +111,16 @@ namespace Security.Configuration.Tests
         }
 
         [Fact]
+        public void WindowsLoginJoinsServerRolesByItsMachineName()
+        {
+            var connectionString = NewServer("windows-server-role", "Sales");
+
+            Assert.True(_helper.CreateProductLoginWithServerRoles(connectionString, "rolewin", PASSWORD, "windows", "Sales", "db_datareader", "dbcreator"));
+
+            Assert.Contains(MachineName("rolewin"), ServerOf(connectionString).Roles["dbcreator"].EnumMemberNames().Cast<string>());
+        }
+
+        [Fact]
         public void AddProductLoginMakesTheWindowsLoginWithoutAnAccount()
         {
             var connectionString = NewServer("add-job", "Sales");
@@ -151,7 +161,7 @@ namespace Security.Configuration.Tests
         {
             var connectionString = NewServer("weak-password", "Sales");
 
-            Assert.False(_helper.CreateProductLoginWithServerRoles(connectionString, "app", "weakpass", "sql", "Sales", "db_datareader", null));
+            Assert.False(_helper.CreateProductLogin(connectionString, "app", "weakpass", "sql", "Sales", "db_datareader"));
             Assert.False(_helper.CreateProductLogin(connectionString, "weakwin", "weakpass", "windows", "Sales", "db_datareader"));
 
             Assert.False(ServerOf(connectionString).Logins.Contains("app"));
