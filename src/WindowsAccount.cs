@@ -51,6 +51,7 @@ namespace Security.Configuration
                     AddUserToGroup(loginConfiguration.Name, loginConfiguration.Group);
                     return;
                 }
+                user.Dispose();
                 if(updateIfExists)
                 {
                     using (var userPrincipal = UserPrincipal.FindByIdentity(ctx, loginConfiguration.Name))
@@ -80,17 +81,16 @@ namespace Security.Configuration
             // This is required to ensure we don't have ACL issues with reporting
             using(PrincipalContext ctx = MachinePrincipalContext)
             {
-                var user = UserPrincipal.FindByIdentity(ctx, userName);
-                var groupUser = GroupPrincipal.FindByIdentity(ctx, group);
-                DirectoryEntry underlyingObject = (DirectoryEntry)user.GetUnderlyingObject();
-                DirectoryEntry groupDirectoryEntry = (DirectoryEntry)groupUser.GetUnderlyingObject();
-                // The group is joined through the underlying directory entry's Add method with the
-                // user's path.
-                groupDirectoryEntry.Invoke("Add", new object[] { underlyingObject.Path.ToString() });
-                groupDirectoryEntry.CommitChanges();
-
-                user.Dispose();
-                groupUser.Dispose();
+                using(var user = UserPrincipal.FindByIdentity(ctx, userName))
+                using(var groupUser = GroupPrincipal.FindByIdentity(ctx, group))
+                {
+                    DirectoryEntry underlyingObject = (DirectoryEntry)user.GetUnderlyingObject();
+                    DirectoryEntry groupDirectoryEntry = (DirectoryEntry)groupUser.GetUnderlyingObject();
+                    // The group is joined through the underlying directory entry's Add method with the
+                    // user's path.
+                    groupDirectoryEntry.Invoke("Add", new object[] { underlyingObject.Path.ToString() });
+                    groupDirectoryEntry.CommitChanges();
+                }
             }
         }
     }
