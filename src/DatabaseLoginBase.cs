@@ -82,11 +82,11 @@ namespace Security.Configuration
         {
             // All database names are checked before any role is granted, so a bad name fails
             // without partial changes.
-            var existsDatabaseName = RoleMembership
+            var databaseNameMissing = RoleMembership
                 .Where(r => !String.IsNullOrEmpty(r.DatabaseName))
                 .Any(role => !Server.Databases.Contains(role.DatabaseName));
 
-            if(existsDatabaseName)
+            if(databaseNameMissing)
             {
                 throw new InvalidOperationException(String.Format("Database name specified within role(s) collection does not exist."));
             }
