@@ -105,8 +105,7 @@ namespace Security.Configuration
             var roleMemberships = CreateRoleMemberships(databases, roles, serverRoles);
             var loginConfiguration = LoginConfigurationFactory.Create(databaseAuthenticationType, name, phrase, roleMemberships);
 
-            var productLogin = ProductLoginFactory.Create(connectionString, loginConfiguration, windowsAccountExists);
-            return productLogin;
+            return ProductLoginFactory.Create(connectionString, loginConfiguration, windowsAccountExists);
         }
 
         /// <summary>

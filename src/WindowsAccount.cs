@@ -88,7 +88,7 @@ namespace Security.Configuration
                     DirectoryEntry groupDirectoryEntry = (DirectoryEntry)groupUser.GetUnderlyingObject();
                     // The group is joined through the underlying directory entry's Add method with the
                     // user's path.
-                    groupDirectoryEntry.Invoke("Add", new object[] { underlyingObject.Path.ToString() });
+                    groupDirectoryEntry.Invoke("Add", new object[] { underlyingObject.Path });
                     groupDirectoryEntry.CommitChanges();
                 }
             }
