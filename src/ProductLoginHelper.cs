@@ -124,10 +124,10 @@ namespace Security.Configuration
             return databaseRoleMemberships.Concat(serverRoleMemberships).ToArray();
         }
 
-        private static RoleMembership[] CreateServerRoleMemberships(string severRolesText)
+        private static RoleMembership[] CreateServerRoleMemberships(string serverRolesText)
         {
             // Entries are trimmed, so "sysadmin, dbcreator" yields "dbcreator".
-            string[] serverRoles = string.IsNullOrEmpty(severRolesText) ? new string[] { } : severRolesText.Split(DELIMITER).Select(entry => entry.Trim()).ToArray();
+            string[] serverRoles = string.IsNullOrEmpty(serverRolesText) ? new string[] { } : serverRolesText.Split(DELIMITER).Select(entry => entry.Trim()).ToArray();
 
             // A null database name marks a membership as server-level.
             return serverRoles.Select(
